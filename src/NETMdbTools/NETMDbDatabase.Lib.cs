@@ -32,9 +32,7 @@ namespace NETMdbTools
         unsafe void ReleaseResources()
         {
             NativeMethods.mdb_db_free(this.libdatabase);
-            this.libdatabase = null;
             NativeMethods.delete((void*)this.itr);
-            this.itr = null;
             this.table.Dispose();
         }
         #endregion Methods
