@@ -99,7 +99,7 @@ void mdblib_db_close(CMdbLibDatabase* db)
 
 void mdblib_db_free(CMdbLibDatabase* db)
 {
-    if (db->mdb)
+    if (db && db->mdb)
         mdblib_db_close(db);
     delete db;
 }

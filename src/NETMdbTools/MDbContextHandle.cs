@@ -75,6 +75,7 @@ namespace msclr.interop
             {
                 FreeBuffer();
             }
+            _ptr = null;
         }
 
         public void Dispose()
@@ -99,6 +100,7 @@ namespace msclr.interop
             if (_ip != IntPtr.Zero)
             {
                 Marshal.FreeHGlobal(_ip);
+                _ip = IntPtr.Zero;
             }
         }
 

@@ -32,7 +32,9 @@ namespace NETMdbTools
         unsafe void ReleaseResources()
         {
             NativeMethods.mdb_db_free(this.libdatabase);
+            this.libdatabase = null;
             NativeMethods.delete((void*)this.itr);
+            this.itr = null;
             this.table.Dispose();
         }
         #endregion Methods

@@ -61,6 +61,7 @@ namespace NETMdbTools
                 if (disposableColumn != null)
                     disposableColumn.Dispose();
                 NativeMethods.delete((void*)this.itr);
+                this.itr = null;
                 IDisposable disposableValue = value as IDisposable;
                 if (disposableValue != null)
                     disposableValue.Dispose();

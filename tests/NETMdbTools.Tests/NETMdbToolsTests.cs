@@ -55,6 +55,15 @@ public class NETMdbToolsTests
         Assert.False(missing.IsOpen());
         missing.Close();
         missing.Dispose();
+
+        // a table disposed by its caller and again by its database, then a second Dispose
+        NETMdbDatabase twice = new NETMdbDatabase(NWind);
+        twice.LoadTables();
+        twice.CursorMoveFirst();
+        twice.CursorNextItem();
+        twice.GetTable().Dispose();
+        twice.Dispose();
+        twice.Dispose();
     }
 
     [Fact]
