@@ -61,7 +61,7 @@ namespace msclr.interop
 
         private unsafe void FreeBuffer()
         {
-            NativeMethods.DeleteArray((void*)_ptr);
+            NativeMethods.DeleteArray(_ptr);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -69,7 +69,7 @@ namespace msclr.interop
         {
             if (disposing)
             {
-                NativeMethods.DeleteArray((void*)_ptr);
+                NativeMethods.DeleteArray(_ptr);
             }
             else
             {

@@ -33,7 +33,7 @@ namespace NETMdbTools
         {
             NativeMethods.mdb_db_free(this.libdatabase);
             this.libdatabase = null;
-            NativeMethods.delete((void*)this.itr);
+            NativeMethods.delete(this.itr);
             this.itr = null;
             this.table.Dispose();
         }

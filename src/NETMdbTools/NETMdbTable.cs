@@ -60,7 +60,7 @@ namespace NETMdbTools
                 IDisposable disposableColumn = column as IDisposable;
                 if (disposableColumn != null)
                     disposableColumn.Dispose();
-                NativeMethods.delete((void*)this.itr);
+                NativeMethods.delete(this.itr);
                 this.itr = null;
                 IDisposable disposableValue = value as IDisposable;
                 if (disposableValue != null)
