@@ -57,14 +57,10 @@ namespace NETMdbTools
         {
             if(disposing)
             {
-                IDisposable disposableColumn = column as IDisposable;
-                if (disposableColumn != null)
-                    disposableColumn.Dispose();
+                (column as IDisposable)?.Dispose();
                 NativeMethods.delete(this.itr);
                 this.itr = null;
-                IDisposable disposableValue = value as IDisposable;
-                if (disposableValue != null)
-                    disposableValue.Dispose();
+                (value as IDisposable)?.Dispose();
             }
         }
         #endregion

@@ -67,11 +67,7 @@ namespace Support
 				}
 				finally
 				{
-					IDisposable disposable = enumerator as IDisposable;
-					if (disposable != null)
-					{
-						disposable.Dispose();
-					}
+					(enumerator as IDisposable)?.Dispose();
 				}
 			}
 			finally
